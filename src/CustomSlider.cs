@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// It adds no members, so it behaves as a plain Slider.
+/// </summary>
+public class CustomSlider : Slider {
+    
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Empty behaviour with no fields and no effect.
+/// </summary>
+public class TestScript : MonoBehaviour {
+	
+
+	void Start () {
+		
+	}
+	
+
+	void Update () {
+		
+	}
+}
