@@ -405,8 +405,14 @@ public class PlayerController : MonoBehaviour
             isMoving = false;
             gameEnded = true;
             eluFaceManager.setPose(EluFaceManager.bodyStates.Win);
-            GameManager.instance.goalReached();
+            // The coins touched on the path still fly to the points display before the end screen.
+            Invoke("reachGoal", GlobalVariables.instance.endFlowerDelay);
         }
+    }
+
+    private void reachGoal()
+    {
+        GameManager.instance.goalReached();
     }
 
     private void die()
