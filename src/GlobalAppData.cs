@@ -972,7 +972,10 @@ public class GlobalAppData : MonoBehaviour, IStoreListener
         changeCurrency(Currency.DC, drops);
         // The header credits the local total and shows the drops flying in.
         if (MenuHeaderHandler.instance != null)
+        {
             MenuHeaderHandler.instance.OnDropPackPurchaseConfirmed();
+            MenuHeaderHandler.instance.refreshDisplay();
+        }
         else
             totalDrops += drops;
         return PurchaseProcessingResult.Complete;

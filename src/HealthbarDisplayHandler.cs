@@ -141,7 +141,7 @@ public class HealthbarDisplayHandler : MonoBehaviour
     private void SpawnFlyingTurn()
     {
         // Read after Refresh, so this is the index of the element just unlocked by the purchase.
-        int turnIndex = GlobalVariables.instance.startHealthbarElementCount + GlobalAppData.instance.healthbarUpgradesBought;
+        int turnIndex = GlobalVariables.instance.startHealthbarElementCount + GlobalAppData.instance.healthbarUpgradesBought - 1;
         if (turnIndex < healthbarElements.Length)
         {
 

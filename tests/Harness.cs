@@ -22,6 +22,11 @@ public abstract class GameTest
         GlobalAppData.fallDownElu = false;
         GlobalAppData.m_StoreController = null;
         GlobalSounds.musicSetting = GlobalSounds.soundSetting = 1;
+        SelfCloseablePopup.isOpen = SmoothFlexibleCamera.letEluFly = false;
+        LevelMenu.deactivatedBlinkingAt = 0;
+        LevelButtonHandler.currentActiveLevelButton = null;
+        CollectableItemHandler.localBoltCoins = CollectableItemHandler.localKeyCoins = CollectableItemHandler.localDrops = 0;
+        SetStatic(typeof(ChestHandler), "collectAblesRemaining", 0);
     }
 
     static void SetStatic(System.Type type, string field, object value) =>
