@@ -132,7 +132,7 @@ public class LevelMenu : MonoBehaviour {
 		if (focusLevel > 0) {
 			// focusLevel 0 means nothing is pending, so a door at button 0 cannot be focused
 			// through this path.
-			levelButtons [GlobalAppData.instance.lastPlayedMission - 1].setCurrentlySelected (true);
+			levelButtons [Mathf.Max (GlobalAppData.instance.lastPlayedMission, 1) - 1].setCurrentlySelected (true);
 			focusLevelButton (focusLevel, false);
 			focusLevel = 0;
 		} else if(GlobalAppData.instance.lastPlayedMission > 0) {
@@ -453,6 +453,6 @@ public class LevelMenu : MonoBehaviour {
 
 	private void FocusPlayerPos() {
 		smoothCamera.setZoomAmountToMap ();
-		focusLevelButton (GlobalAppData.instance.lastPlayedMission - 1);
+		focusLevelButton (Mathf.Max (GlobalAppData.instance.lastPlayedMission, 1) - 1);
 	}
 }
