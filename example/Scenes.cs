@@ -167,7 +167,7 @@ public static class Scenes
         return b;
     }
 
-    static Sprite[] Sprites(string name, int count)
+    public static Sprite[] Sprites(string name, int count)
     {
         Sprite[] sprites = new Sprite[count];
         for (int i = 0; i < count; i++)
@@ -175,7 +175,7 @@ public static class Scenes
         return sprites;
     }
 
-    static Camera MainCamera(float y, float size)
+    public static Camera MainCamera(float y, float size)
     {
         GameObject go = Obj("Main Camera", null, 0, y);
         go.transform.position = new Vector3(0, y, -10);
@@ -193,7 +193,7 @@ public static class Scenes
         return go.transform;
     }
 
-    static CircleCollider2D Circle(GameObject go, float radius)
+    public static CircleCollider2D Circle(GameObject go, float radius)
     {
         CircleCollider2D c = go.AddComponent<CircleCollider2D>();
         c.radius = radius;
@@ -201,7 +201,7 @@ public static class Scenes
         return c;
     }
 
-    static BoxCollider2D Box(GameObject go, float width, float height)
+    public static BoxCollider2D Box(GameObject go, float width, float height)
     {
         BoxCollider2D c = go.AddComponent<BoxCollider2D>();
         c.size = new Vector2(width, height);

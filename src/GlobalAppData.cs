@@ -576,15 +576,17 @@ public class GlobalAppData : MonoBehaviour, IStoreListener
 
     public bool buyLevelUnlock(int pack, int coinCost)
     {
-        if (!pay(Currency.BC, coinCost))
-            return false;
-        setLevelUnlockBought(pack);
-        return true;
+        return buyLevelUnlockWith(Currency.BC, pack, coinCost);
     }
 
     public bool buyLevelUnlockWithDrops(int pack, int dropCost)
     {
-        if (!pay(Currency.DC, dropCost))
+        return buyLevelUnlockWith(Currency.DC, pack, dropCost);
+    }
+
+    bool buyLevelUnlockWith(Currency code, int pack, int cost)
+    {
+        if (!pay(code, cost))
             return false;
         setLevelUnlockBought(pack);
         return true;
@@ -650,15 +652,17 @@ public class GlobalAppData : MonoBehaviour, IStoreListener
 
     public bool refillLifes(int lifes)
     {
-        if (!pay(Currency.DC, getRefillLifeCost()))
-            return false;
-        setLifes(lifes);
-        return true;
+        return refillLifesWith(Currency.DC, getRefillLifeCost(), lifes);
     }
 
     public bool refillLifesWithCoins(int lifes)
     {
-        if (!pay(Currency.BC, getRefillLifeCoinsCost()))
+        return refillLifesWith(Currency.BC, getRefillLifeCoinsCost(), lifes);
+    }
+
+    bool refillLifesWith(Currency code, int cost, int lifes)
+    {
+        if (!pay(code, cost))
             return false;
         setLifes(lifes);
         return true;

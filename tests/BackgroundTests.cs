@@ -21,14 +21,7 @@ public abstract class Issue2Test : GameTest
         return go;
     }
 
-    protected static Camera MainCamera(float size = 10)
-    {
-        Camera cam = Make<Camera>("Main Camera");
-        cam.tag = "MainCamera";
-        cam.orthographicSize = size;
-        cam.transform.position = new Vector3(0, 0, -10);
-        return cam;
-    }
+    protected static Camera MainCamera(float size = 10) => Scenes.MainCamera(0, size);
 
     protected static AudioSource Source(string name, GameObject parent = null)
     {
@@ -44,7 +37,7 @@ public abstract class Issue2Test : GameTest
         return vars;
     }
 
-    protected static Sprite[] Sprites(int count) => Enumerable.Range(0, count).Select(i => new Sprite { name = "s" + i }).ToArray();
+    protected static Sprite[] Sprites(int count) => Scenes.Sprites("s", count);
 
     protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
         Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " but was " + actual);

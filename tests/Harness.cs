@@ -33,25 +33,9 @@ public abstract class GameTest
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
 
     /// <summary>Sets a serialized field as the engine's serializer would.</summary>
-    protected static void Set(object target, string field, object value)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new System.ArgumentException("no field " + field + " on " + target.GetType().Name);
-    }
+    protected static void Set(object target, string field, object value) => Wire.Set(target, field, value);
 
-    protected static T Get<T>(object target, string field)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new System.ArgumentException("no field " + field + " on " + target.GetType().Name);
-    }
+    protected static T Get<T>(object target, string field) => Wire.Get<T>(target, field);
 
     /// <summary>A new scene object with one component.</summary>
     protected static T Make<T>(string name = null, GameObject parent = null) where T : Component

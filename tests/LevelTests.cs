@@ -25,9 +25,7 @@ public class LevelTests : GameTest
     {
         GameObject go = Scenes.Obj(name, null, x, y);
         go.tag = tag;
-        Collider2D c = h > 0 ? go.AddComponent<BoxCollider2D>() : go.AddComponent<CircleCollider2D>();
-        if (c is BoxCollider2D box) box.size = new Vector2(w, h); else ((CircleCollider2D)c).radius = w;
-        c.isTrigger = true;
+        if (h > 0) Scenes.Box(go, w, h); else Scenes.Circle(go, w);
         return go;
     }
 
