@@ -368,7 +368,7 @@ public static class Scenes
         Wire.Set(options, "worldMapMusicSource", header.menuSound);
         Closed(options, options.transform, "googleConnectLoading", "creditsPopup");
 
-        SocialPopupHandler social = Add<SocialPopupHandler>(Obj("Social", canvas));
+        SocialPopupHandler social = Add<SocialPopupHandler>(Off(Obj("Social", canvas)));
         Wire.Set(social, "socialButtonHighlighter", socialButton);
         Wire.Set(social, "leaderboardPrefab", LeaderboardPrefab());
         AchievementEntryHandler[] entries = new AchievementEntryHandler[achievements.achievements.Length];

@@ -166,7 +166,7 @@ public class GlobalAppData : MonoBehaviour, IStoreListener
             LogInWithId(customId);
             return;
         }
-        // A player who unlinked Google in the options keeps the device account.
+        // A device player (never linked, or unlinked in the options) keeps the device account.
         if ((LoginMethod)PlayerPrefs.GetInt(loginMethodKey) == LoginMethod.deviceLogin)
         {
             loginWithDevice();
@@ -210,6 +210,7 @@ public class GlobalAppData : MonoBehaviour, IStoreListener
     {
         loggedIn = true;
         CurrentlyLoggedInWith = method;
+        SetLoginMethod(method);
         brandscreenNoConnectionShown = false;
         GlobalVariables.instance.DownloadDataFromPlayfab();
         downloadPlayerData();
@@ -461,7 +462,6 @@ public class GlobalAppData : MonoBehaviour, IStoreListener
         {
             if (error.Error == PlayFabErrorCode.NameNotAvailable || error.Error == PlayFabErrorCode.InvalidParams)
             {
-                playerName = string.Empty;
                 if (BrandscreenHandler.instance != null)
                     BrandscreenHandler.instance.HandleNameError();
             }

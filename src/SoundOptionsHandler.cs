@@ -79,8 +79,8 @@ public class SoundOptionsHandler : MonoBehaviour
     {
         if (Application.isEditor)
         {
-            GlobalAppData.instance.CurrentlyLoggedInWith = LoginMethod.googleLogin;
-            GlobalAppData.instance.SetLoginMethod(LoginMethod.googleLogin);
+            GlobalAppData.instance.CurrentlyLoggedInWith = LoginMethod.deviceLogin;
+            GlobalAppData.instance.SetLoginMethod(LoginMethod.deviceLogin);
             googleDisconnectButton.SetActive(false);
             UnGoogleUnlinked();
             return;
@@ -102,8 +102,8 @@ public class SoundOptionsHandler : MonoBehaviour
     {
         if (Application.isEditor)
         {
-            GlobalAppData.instance.CurrentlyLoggedInWith = LoginMethod.deviceLogin;
-            GlobalAppData.instance.SetLoginMethod(LoginMethod.deviceLogin);
+            GlobalAppData.instance.CurrentlyLoggedInWith = LoginMethod.googleLogin;
+            GlobalAppData.instance.SetLoginMethod(LoginMethod.googleLogin);
             googleConnectButton.SetActive(false);
             OnGoogleLinked();
             return;

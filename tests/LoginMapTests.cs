@@ -55,7 +55,7 @@ public class LoginMapTests : GameTest
 
     static int ButtonsShown() => LevelMenu.instance.levelButtons.Count(b => b.gameObject.activeSelf);
 
-    [Fact] // Job 1: sign-in fails → device login → bar to 100 % → name popup → new name → map; a second start goes straight to the map.
+    [Fact] // Job 1: sign-in fails → device login → bar to 100 % → name popup → new name → map; a second start, with a Google account now, goes straight to the map on the device account.
     public void FirstStartOnDeviceNamesThePlayerAndSecondStartGoesStraightToTheMap()
     {
         string prefs = Path.Combine(Path.GetTempPath(), "loginmap-" + Guid.NewGuid() + ".json");
@@ -84,6 +84,7 @@ public class LoginMapTests : GameTest
 
         Engine.Reset();
         PlayerPrefs.FilePath = prefs;
+        GooglePlayGames.PlayGamesPlatform.DeviceAccount = "g-1";
         GlobalAppData data = StartToMap(fly: false);
         File.Delete(prefs);
         Assert.Same(account, PlayFabServer.LoggedIn);
@@ -91,7 +92,7 @@ public class LoginMapTests : GameTest
         Assert.Empty(Engine.exceptions);
     }
 
-    [Fact] // Job 2: an empty name reopens the popup without a save; a taken name turns red, is cleared and reopens it.
+    [Fact] // Job 2: an empty name reopens the popup without a save; a taken name turns red and stays; the next name is white again.
     public void EmptyOrTakenNameReopensTheNamePopup()
     {
         Scenes.RegisterAll();
@@ -111,11 +112,13 @@ public class LoginMapTests : GameTest
         Assert.False(newName.GetBool("blinking"));
         PlayFabServer.AddAccount("someone").DisplayName = GlobalAppData.instance.playerName;
         brand.AcceptName();
+        Color white = full.color;
         RunUntil(() => full.color == Color.red, 3, "the name error");
-        Assert.True(popup.activeSelf && newName.GetBool("blinking"));
-        Assert.Equal("", GlobalAppData.instance.playerName);
+        Assert.True(popup.activeSelf);
         Assert.Null(PlayFabServer.LoggedIn.DisplayName);
         Assert.Equal(0, Application.loadedLevel);
+        brand.NewName();
+        Assert.Equal(white, full.color);
         Assert.Empty(Engine.exceptions);
     }
 
@@ -145,7 +148,7 @@ public class LoginMapTests : GameTest
         Assert.Empty(Engine.exceptions);
     }
 
-    [Fact] // Job 4: the editor waits with the dummy id from PlayerPrefs; Log in shows the loading screen and reaches the map.
+    [Fact] // Job 4: the editor waits with the dummy id from PlayerPrefs; Log in shows the loading screen and reaches the map; options link/unlink.
     public void EditorStartLogsInWithTheDummyId()
     {
         Application.isEditor = true;
@@ -165,6 +168,10 @@ public class LoginMapTests : GameTest
         Assert.True(Shown(brand, "loadingScreen"));
         RunUntil(() => Application.loadedLevelName == "WorldMap", 5, "the world map");
         Assert.Equal(("tester", "Tester"), (PlayFabServer.LoggedIn.CustomId, GlobalAppData.instance.playerName));
+        SoundOptionsHandler.instance.GoogleLinkClicked();
+        Assert.Equal(LoginMethod.googleLogin, GlobalAppData.instance.CurrentlyLoggedInWith);
+        SoundOptionsHandler.instance.GoogleUnLinkClicked();
+        Assert.Equal((int)LoginMethod.deviceLogin, PlayerPrefs.GetInt("loginMethod"));
         Assert.Empty(Engine.exceptions);
     }
 

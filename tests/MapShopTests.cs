@@ -198,9 +198,8 @@ public class MapShopTests : GameTest
             }
         });
         Assert.True(Get<Animator>(Header, "socialButtonHighlighter").GetBool("blinking"));
-        SocialPopupHandler social = Find<SocialPopupHandler>();
-        social.gameObject.SetActive(false);
-        Engine.Step();
+        SocialPopupHandler social = Obj(Header, "canvasObject").GetComponentInChildren<SocialPopupHandler>(true);
+        Assert.False(social.gameObject.activeSelf);
         social.gameObject.SetActive(true);
         Engine.Step();
         AchievementEntryHandler kaboom = Get<AchievementEntryHandler[]>(social, "achievementHandlers")[0];
