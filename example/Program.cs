@@ -125,7 +125,7 @@ public static class Program
             starsShown += star.gameObject.activeSelf ? 1 : 0;
         Console.WriteLine("  win screen: " + starsShown + " stars earned, saved for level 1: " + data.levelProgress[1]
             + " (total stars " + data.totalStars + "), on the server: " + account.Data["levelProgress"].Value
-            + "; lives " + data.currentLifes + "/" + data.totalLifes);
+            + "; lives " + data.currentLifes + "/" + data.totalLifes + ", daily chest collected: " + data.boxCollected);
 
         hud.restart(true);
         if (!Until("the world map again", 3, () => Application.loadedLevelName == "WorldMap"))

@@ -473,7 +473,7 @@ public static class Scenes
     /// <summary>
     /// Level n: Elu on a flower, the balloons in a column right above it (one launch straight up
     /// collects them all), a second flower, a wall, the goal with its rainbow waypoints above the
-    /// balloons and the daily chest aside.
+    /// balloons and the daily chest below them, on the launch's way.
     /// </summary>
     public static void Level(int n)
     {
@@ -539,7 +539,7 @@ public static class Scenes
         Wire.Set(goal, "boltCoinPrefab", coin);
 
         // The daily chest: shown only in the level that holds today's box.
-        GameObject chest = Obj("Chest", Obj("DailyChest", null, -6, FlowerY + 9).transform);
+        GameObject chest = Obj("Chest", Obj("DailyChest", null, 0, FlowerY + 1.5f).transform);
         Box(chest, 1, 1);
         chest.AddComponent<SpriteRenderer>();
         Wire.Set(Add<ChestHandler>(chest), "inLevel", true);

@@ -109,6 +109,7 @@ public class HealthbarDisplayHandler : MonoBehaviour
         if (GlobalAppData.instance.BuyHealthbarUpgradeWithDrops(upgradeDropCost))
         {
             Refresh();         
+            MenuHeaderHandler.instance.refreshDisplay();
             TutorialMenuHandler.instance.UpgradeTurnsClicked();
             GlobalSounds.instance.upgradeButtonSound();
             MenuHeaderHandler.instance.StopCoinVibration();
@@ -128,6 +129,7 @@ public class HealthbarDisplayHandler : MonoBehaviour
         if (GlobalAppData.instance.BuyHealthbarUpgradeWitCoins(upgradeCoinCost))
         {
             Refresh(); 
+            MenuHeaderHandler.instance.refreshDisplay();
             TutorialMenuHandler.instance.UpgradeTurnsClicked();
 
             GlobalSounds.instance.upgradeButtonSound();

@@ -367,6 +367,7 @@ public class LevelMenu : MonoBehaviour {
 		Debug.Log ("Trying to buy level pack: " + currentLevelUnlockPack + " for " + currentLevelPackUnlockCoinCost);
 		if (GlobalAppData.instance.buyLevelUnlock (currentLevelUnlockPack, currentLevelPackUnlockCoinCost)) {
 			LevelPackUnlocked ();
+			MenuHeaderHandler.instance.refreshDisplay ();
 		} else {
 			Debug.Log ("Not enough coins");
 		}
@@ -377,6 +378,7 @@ public class LevelMenu : MonoBehaviour {
 		Debug.Log ("Trying to buy level pack: " + currentLevelUnlockPack + " for drops: " + currentLevelPackUnlockDropCost);
 		if (GlobalAppData.instance.buyLevelUnlockWithDrops (currentLevelUnlockPack, currentLevelPackUnlockDropCost)) {
 			LevelPackUnlocked ();
+			MenuHeaderHandler.instance.refreshDisplay ();
 		} else {
 			showDropShop ();
 			GlobalSounds.instance.playNotEnoughCurrencySound ();
@@ -405,6 +407,7 @@ public class LevelMenu : MonoBehaviour {
 	public void HomeCloudPurchase() {
 		if (GlobalAppData.instance.buyHomeCloudStuff ()) {
 			updateEluCostDisplay ();
+			MenuHeaderHandler.instance.refreshDisplay ();
 		}
 	}
 

@@ -737,6 +737,11 @@ public class MenuHeaderHandler : MonoBehaviour
 
         Invoke("turnOffBaseGroundAnim", 2);
 
+        // The first flight of a start ends the loading; the tutorial skipped its setup until now.
+        if (GlobalAppData.instance.loading)
+        {
+            TutorialMenuHandler.instance.Initialise();
+        }
         GlobalAppData.instance.loading = false;
         LevelMenu.instance.Refresh(true);
 
@@ -795,6 +800,7 @@ public class MenuHeaderHandler : MonoBehaviour
     {
         if (GlobalAppData.instance.buyLife())
         {
+            refreshDisplay();
             purchaseLifePopup.SetActive(false);
             togglePopupOpen(false);
             GlobalSounds.instance.upgradeButtonSound();

@@ -70,8 +70,8 @@ public class TutorialMenuHandler : MonoBehaviour
 
     private void Start()
     {
-        // While data is still loading, Initialise is not run here and has to be called again once
-        // progress is known.
+        // While data is still loading, Initialise is not run here; MenuHeaderHandler's
+        // finishBaseGroundAnim calls it when the loading ends.
         if (!GlobalAppData.instance.loading)
             Initialise();
         

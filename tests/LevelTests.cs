@@ -256,7 +256,7 @@ public class LevelTests : GameTest
     [Fact] // Job 5: stars at 1, 2, 7 points: balloons give 4, the rainbow's 4 coins the third star; life back, chest on the map.
     public void LastBalloon_RainbowToTheWinScreen()
     {
-        Play(1, () => { Place("DailyChest", 0, -0.5f); Find("GameManager").GetComponent<GameManager>().pointsRequired = new float[] { 1, 1, 5 }; },
+        Play(1, () => Find("GameManager").GetComponent<GameManager>().pointsRequired = new float[] { 1, 1, 5 },
             () => Data.boxInLevel = 1);
         Launch(0, -240);
         RunUntil(() => Hud("objectiveTF") == "2/2", 2, "both balloons");

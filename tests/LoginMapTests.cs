@@ -174,6 +174,9 @@ public class LoginMapTests : GameTest
         PlayFabServer.Account account = Player("3,1", 2);
         GlobalAppData data = StartToMap();
         Assert.Equal((3, 1, 0), (StarsOn(0), StarsOn(1), StarsOn(2)));
+        Func<object> fingers = () => new[] { "SelectLevelOneFinger", "SelectLevelTwoFinger", "SelectLevelThreeFinger", "UpgradeTurnsFinger" }
+            .Select(f => Shown(TutorialMenuHandler.instance, f)).ToArray();
+        Assert.Equal(new[] { false, false, true, true }, fingers());
 
         data.setLevelProgress(1, 1);
         data.setLevelProgress(2, 3);
@@ -184,9 +187,7 @@ public class LoginMapTests : GameTest
         Engine.Run(0.5f);
         Assert.Equal((1, 2, 3, 3), (before, half, StarsOn(1), StarsOn(0)));
         Assert.StartsWith("3,3,0", account.Data["levelProgress"].Value);
-        TutorialMenuHandler tutorial = TutorialMenuHandler.instance;
-        Assert.Equal((false, false, true, true), (Shown(tutorial, "SelectLevelOneFinger"), Shown(tutorial, "SelectLevelTwoFinger"),
-            Shown(tutorial, "SelectLevelThreeFinger"), Shown(tutorial, "UpgradeTurnsFinger")));
+        Assert.Equal(new[] { false, false, true, true }, fingers());
 
         LevelMenu.instance.levelButtons[2].onLevelButtonClicked();
         Assert.Equal((3, 3), (PlayerPrefs.GetInt("lastPlayedLevel"), data.lastPlayedMission));
@@ -241,7 +242,8 @@ public class LoginMapTests : GameTest
         Assert.Equal((5, 0), (data.totalDrops, data.levelUnlockBought));
         menu.PurchaseLevelUnlock();
         Engine.Run(7);
-        Assert.Equal((50, 50, 5, 1), (data.totalBoltCoins, account.Currencies["BC"], account.Currencies["DC"], account.Currencies["LP"]));
+        Assert.Equal((50, 50, 5, 1, "50"), (data.totalBoltCoins, account.Currencies["BC"], account.Currencies["DC"], account.Currencies["LP"],
+            Get<Text>(MenuHeaderHandler.instance, "boltCoinsTF").text));
         Assert.Equal(10, ButtonsShown());
         Assert.True(menu.currentHolyDoor == null);
         Assert.False(Shown(menu, "unlockLevelPackPopup"));

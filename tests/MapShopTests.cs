@@ -149,6 +149,8 @@ public class MapShopTests : GameTest
         Assert.False(Obj(bar, "getMoreButton").activeSelf);
         Assert.False(Get<Button>(bar, "openHealthBarUpgradeButton").interactable);
         Assert.False(bar.GetComponent<Button>().interactable);
+        Engine.Run(4);
+        Assert.Equal(("0", "0"), (Text(Header, "dropsTF"), Text(Header, "boltCoinsTF")));
         Assert.Empty(Engine.exceptions);
     }
 
@@ -266,7 +268,7 @@ public class MapShopTests : GameTest
         Assert.Empty(Engine.exceptions);
     }
 
-    [Fact] // Job 13: server totals shown; back key toggles quit; after a spend the flight's arrival counts down; Restart reloads.
+    [Fact] // Job 13: server totals shown; back key toggles quit; a spend counts down at once, lives and cost follow; Restart reloads.
     public void MenuHeaderShowsTotalsQuitsCountsDownAfterFlightAndRestarts()
     {
         PlayFabServer.Account a = Map(p => { p.Currencies["DC"] = 250; p.Currencies["BC"] = 333; p.Currencies["TL"] = 8; });
@@ -283,14 +285,13 @@ public class MapShopTests : GameTest
         }
 
         Header.PurchaseMaxLife();
-        Assert.Equal("250", Text(Header, "dropsTF"));
-        Fly();
         List<string> drops = new List<string>();
         for (int i = 0; i < 30; i++, Engine.Step())
             drops.Add(Text(Header, "dropsTF"));
-        Assert.Equal(Enumerable.Range(130, 21).Reverse(), drops.Distinct().Select(int.Parse));
+        Assert.Equal(Enumerable.Range(130, 21).Append(250).Reverse(), drops.Distinct().Select(int.Parse));
         Assert.Equal(130, a.Currencies["DC"]);
-        Assert.Equal("9/9", Text(Header, "lifesTF"));
+        Assert.Equal(("9/9", "140x"), (Text(Header, "lifesTF"), Text(Header, "costNewLifeTF")));
+        Fly();
         SmoothFlexibleCamera flex = Camera.main.GetComponent<SmoothFlexibleCamera>();
         Assert.Same(LevelMenu.instance.levelButtons[0], LevelButtonHandler.currentActiveLevelButton);
         Assert.False(flex.baseGroundElu.activeSelf || Header.popupOpen || Data.loading || Header.menuSound.mute);
@@ -337,8 +338,8 @@ public class MapShopTests : GameTest
         Assert.Equal(4, GameAnalyticsSDK.GameAnalytics.Events.Count(e => e == "design:visitedShop"));
 
         LevelMenu.instance.HomeCloudPurchase();
-        Engine.Run(0.5f);
-        Assert.Equal(70, a.Currencies["BC"]);
+        Engine.Run(2);
+        Assert.Equal((70, "70"), (a.Currencies["BC"], Text(Header, "boltCoinsTF")));
         Assert.Equal("1", a.Data["homeCloudItems"].Value);
         Text eluCost = Get<Text>(LevelMenu.instance, "eluCostTF");
         Assert.Equal("100x", eluCost.text);
