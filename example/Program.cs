@@ -112,7 +112,9 @@ public static class Program
         Console.WriteLine("  released: Elu flying = " + PlayerController.instance.isMoving + ", moves " + moves.text + ", leaves left " + flower.leavesRemaining);
         if (!Until("the balloons to be collected", 5, () => GameManager.instance.remainingBalloons() == 0))
             return false;
-        Console.WriteLine("  balloons collected: objective " + objective.text + " at Elu " + Round(PlayerController.instance.transform.position));
+        AudioSource music = Wire.Get<AudioSource>(GlobalSounds.instance, "backgroundMusicSource");
+        Console.WriteLine("  balloons collected: objective " + objective.text + " at Elu " + Round(PlayerController.instance.transform.position)
+            + "; level music " + music.clip.name + " at volume " + music.volume.ToString("F2"));
         if (!Until("the rainbow", 5, () => Wire.Get<bool>(PlayerController.instance, "onRainbow")))
             return false;
         Console.WriteLine("  rainbow: Elu follows the goal's path, coins laid on it: " + GameObject.FindGameObjectsWithTag("Collectable").Length);
@@ -140,6 +142,8 @@ public static class Program
         for (int i = 0; i < 5; i++, Engine.Run(0.5f, Frame))
             appearing += (i > 0 ? " -> " : "") + (starsOnMap = StarsOn(button));
         Console.WriteLine("  level 1 on the map, every 0.5 s: " + appearing + " stars");
+        Console.WriteLine("  music: level music playing = " + music.isPlaying + ", map music " + MenuHeaderHandler.instance.menuSound.clip.name
+            + " at volume " + MenuHeaderHandler.instance.menuSound.volume.ToString("F2"));
         if (Engine.exceptions.Count > 0)
             Console.WriteLine("FAILED: " + Engine.exceptions.Count + " exceptions in game code, the first: " + Engine.exceptions[0].Message);
         return starsOnMap == data.levelProgress[1] && starsOnMap > 0 && Engine.exceptions.Count == 0;

@@ -225,6 +225,8 @@ public static class Scenes
         FadeInMusic fade = Add<FadeInMusic>(music.gameObject);
         Wire.Set(fade, "musicSource", music);
 
+        // GlobalSounds first: its Start loads the music setting that GlobalVariables' Start applies.
+        GlobalSounds sounds = Add<GlobalSounds>(go);
         GlobalVariables vars = Add<GlobalVariables>(go);
         Wire.Set(vars, "gameMusic", music);
         vars.dropPackIds = new[] { "android_drops_01", "android_drops_02", "android_drops_03" };
@@ -235,7 +237,6 @@ public static class Scenes
         vars.uiColorGreen = vars.clickableTextColor = Color.green;
         vars.notClickableTextColor = Color.gray;
 
-        GlobalSounds sounds = Add<GlobalSounds>(go);
         Wire.Set(sounds, "backgroundMusicSource", music);
         Wire.Set(sounds, "backgroundFadeIn", fade);
         Wire.Set(sounds, "levelSounds", new[] { new AudioClip { name = "song0" }, new AudioClip { name = "song1" }, new AudioClip { name = "song2" } });
@@ -440,7 +441,7 @@ public static class Scenes
     }
 
     /// <summary>A coin or drop flying from a chest or a reward to the header.</summary>
-    static CollectableItemHandler ItemPrefab()
+    public static CollectableItemHandler ItemPrefab()
     {
         GameObject go = Obj("CollectableItem");
         CollectableItemHandler item = go.AddComponent<CollectableItemHandler>();
@@ -553,6 +554,7 @@ public static class Scenes
         Wire.Set(elu, "startFlower", start);
         Wire.Set(elu, "goal", goal);
         Wire.Set(elu, "smoothCamera", follow);
+        Wire.Set(elu, "aimPreview", Part<LineRenderer>("AimPreview", eluObject.transform)).enabled = false;
         Wire.Set(face, "EluFaces", Sprites("eluFace", 17));
         Wire.Set(face, "EluBodies", Sprites("eluBody", 10));
         Wire.Set(face, "blinkIntervall", new Vector2(2, 4));

@@ -21,8 +21,8 @@ public class CollectableItemHandler : MonoBehaviour {
     bool warmUp;
     Transform target;
     /// <summary>
-    /// Shared running totals for the level UI. A value of 0 counts as not yet loaded, so the next
-    /// item reloads them from GlobalAppData.
+    /// Shared running totals for the level UI, begun from GlobalAppData's totals at each level start
+    /// (InGameUIHandler.Start). A value of 0 counts as not yet loaded, so the next item reloads them.
     /// </summary>
     public static int localBoltCoins;
     public static int localKeyCoins;

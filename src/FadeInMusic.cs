@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Fades its music source from silence up to the player's music setting, or back down to silence.
+/// Fades its music source from silence up to the volume it had when the fade began, or back down
+/// to silence.
 /// </summary>
 public class FadeInMusic : MonoBehaviour
 {
@@ -15,8 +16,8 @@ public class FadeInMusic : MonoBehaviour
 
 	public void startFadeIn ()
 	{
+		targetVolume = musicSource.volume;
 		musicSource.volume = 0;
-		targetVolume = GlobalSounds.musicSetting;
 		fading = true;
 	}
 

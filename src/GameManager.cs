@@ -156,6 +156,7 @@ public class GameManager : MonoBehaviour
                     // object is destroyed through the list before its entry is removed.
                     floatingElementSpeeds.RemoveAt(i);
                     targetPositions.RemoveAt(i);
+                    PointsHandler.instance.SpawnGlow(floatingElements[i].transform.position);
                     Destroy(floatingElements[i]);
                     floatingElements.RemoveAt(i);
                     addPoints(1);

@@ -39,6 +39,9 @@ public class InGameUIHandler : MonoBehaviour
     {
         refreshLifeDisplay();
         setBoltCoinsDisplay(GlobalAppData.instance.totalBoltCoins, false);
+        // Each try counts the coins it brings from the saved totals on.
+        CollectableItemHandler.localBoltCoins = GlobalAppData.instance.totalBoltCoins;
+        CollectableItemHandler.localDrops = GlobalAppData.instance.totalDrops;
     }
 
     public void setObjective(int current, int max)
@@ -86,6 +89,8 @@ public class InGameUIHandler : MonoBehaviour
     /// </summary>
     public void restart(bool backToMap)
     {
+        // The next scene starts its own music: the map its map song, a replay the level's song.
+        GlobalSounds.instance.stopGameMusik();
         if (backToMap)
         {
             Application.LoadLevel("WorldMap");
@@ -103,6 +108,8 @@ public class InGameUIHandler : MonoBehaviour
         {
             winScreen.SetActive(true);
             GameManager.instance.giveLifeBack();
+            // Only a win keeps the coins that the level brought (money balloons).
+            GlobalAppData.instance.setItems(CollectableItemHandler.localBoltCoins - GlobalAppData.instance.totalBoltCoins, 0);
             PointsHandler.instance.showWinScreenStars();
             if (PlayerController.instance.chestCollected)
             {

@@ -158,9 +158,8 @@ public class MenuHeaderHandler : MonoBehaviour
 
     void Start()
     {
-        // PlayerPrefs.GetFloat returns 0 for a missing key, so the menu music is silent until a
-        // music setting has been saved.
-        menuSound.volume *= PlayerPrefs.GetFloat("musicSetting");
+        // A music setting never saved counts as 1, as in GlobalSounds.
+        menuSound.volume *= PlayerPrefs.GetFloat("musicSetting", 1);
         playerNameTF.text = GlobalAppData.instance.playerName;
 
         // The local counters are seeded before refreshDisplay. Because the targets start at 0,

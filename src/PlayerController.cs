@@ -20,6 +20,9 @@ public class PlayerController : MonoBehaviour
     private GoalHandler goal;
     [SerializeField]
     private SmoothCamera smoothCamera;
+    // Shown while aiming: aimPreviewDistance long in the launch direction, red where no launch goes.
+    [SerializeField]
+    private LineRenderer aimPreview;
     // A flight that lands on no flower within this time ends in a death.
     [SerializeField]
     private float maxFlightTime = 4f;
@@ -92,6 +95,10 @@ public class PlayerController : MonoBehaviour
             currentFlower.OnPlayerIsDragging(aimDirection, aimDirection.y > 0f, Vector2.Distance(pointer, pressed));
             eluFaceManager.setPose(EluFaceManager.bodyStates.Aim);
             GlobalSounds.instance.toggleAimEffect(true);
+            aimPreview.enabled = true;
+            aimPreview.SetPosition(0, transform.position);
+            aimPreview.SetPosition(1, transform.position + (Vector3)aimDirection * GlobalVariables.instance.aimPreviewDistance);
+            aimPreview.startColor = aimPreview.endColor = aimDirection.y > 0f ? Color.white : GlobalVariables.instance.aimPreviewRed;
         }
         else
         {
@@ -264,10 +271,10 @@ public class PlayerController : MonoBehaviour
     {
         dragging = false;
         GlobalSounds.instance.toggleAimEffect(false);
+        aimPreview.enabled = false;
         FlowerHandler flower = currentFlower;
         if (!flower.flowerReady)
         {
-            flower.OnReleasedPlayer();
             eluFaceManager.setPose(EluFaceManager.bodyStates.Idle);
             return;
         }
@@ -427,6 +434,7 @@ public class PlayerController : MonoBehaviour
         {
             dragging = false;
             GlobalSounds.instance.toggleAimEffect(false);
+            aimPreview.enabled = false;
         }
         eluFaceManager.setPose(EluFaceManager.bodyStates.Sad);
         GlobalSounds.instance.playLifeLostSound();

@@ -1,14 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Scales its audio source by the player's sound setting, or the music setting for a music source.
+/// Scales its audio source by the player's sound setting.
 /// </summary>
 public class VolumeAdjuster : MonoBehaviour
 {
 	[SerializeField]
 	private AudioSource source;
-	[SerializeField]
-	private bool isMusic = false;
 
 	private float baseVolume;
 
@@ -20,6 +18,6 @@ public class VolumeAdjuster : MonoBehaviour
 
 	public void readjustVolums ()
 	{
-		source.volume = baseVolume * (isMusic ? GlobalSounds.musicSetting : GlobalSounds.soundSetting);
+		source.volume = baseVolume * GlobalSounds.soundSetting;
 	}
 }

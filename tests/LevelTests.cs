@@ -14,6 +14,8 @@ public class LevelTests : GameTest
     static GlobalAppData Data => GlobalAppData.instance;
     static string Hud(string field) => Get<Text>(InGameUIHandler.instance, field).text;
     static GameObject Pose(string field) => Get<GameObject>(Elu.eluFaceManager, field);
+    static LineRenderer Preview => Get<LineRenderer>(Elu, "aimPreview");
+    static AudioSource Music => Get<AudioSource>(GlobalSounds.instance, "backgroundMusicSource");
 
     static GameObject Find(string name) =>
         ((Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform))).First(t => t.name == name).gameObject;
@@ -64,15 +66,18 @@ public class LevelTests : GameTest
         Play(1);
         FlowerHandler flower = Get<FlowerHandler>(Elu, "startFlower");
         HealthbarDisplayHandler bar = Get<HealthbarDisplayHandler>(InGameUIHandler.instance, "healthbar");
-        AudioSource music = Get<AudioSource>(GlobalSounds.instance, "backgroundMusicSource");
+        AudioSource music = Music;
         Assert.Equal("2", Hud("movesTF"));
 
         Vector3 p = Drag(0, -120);
         Assert.True(Pose("EluAim").activeSelf);
         Assert.NotNull(music.outputAudioMixerGroup);
         Assert.True(flower.flowerReady);
+        Assert.True(Preview.enabled);
+        Assert.Equal((new Vector3(0, -2, 0), new Vector3(0, -1.2f, 0), Color.white), (Preview.GetPosition(0), Preview.GetPosition(1), Preview.endColor));
         Input.SetMouse(p, false);
         Engine.Step();
+        Assert.False(Preview.enabled);
         float y0 = Elu.transform.position.y;
 
         Assert.True(Elu.isMoving);
@@ -92,21 +97,28 @@ public class LevelTests : GameTest
         Assert.Empty(Engine.exceptions);
     }
 
-    [Fact] // Job 1: a drag shorter than minDragDistance (0.5) or aiming downward launches nothing and uses no move.
+    [Fact] // Job 1: a drag shorter than minDragDistance (0.5) or aiming downward launches nothing and uses no move; Elu stays on its flower.
     public void ShortOrDownwardDrag_DoesNotLaunch()
     {
         Play(1);
         FlowerHandler flower = Get<FlowerHandler>(Elu, "startFlower");
         foreach (Vector2 drag in new[] { new Vector2(0, -30), new Vector2(0, 240) })
         {
-            Launch(drag.x, drag.y);
-            Engine.Run(0.3f);
-            Assert.False(Elu.isMoving);
-            Assert.True(Pose("EluPose").activeSelf);
-            Assert.True(Elu.transform.position.y <= -2f && Elu.transform.position.x == 0);
+            Vector3 p = Drag(drag.x, drag.y);
+            Assert.Equal(drag.y > 0 ? Color.red : Color.white, Preview.startColor);
+            Input.SetMouse(p, false);
+            Engine.Run(1);
+            Assert.False(Elu.isMoving || Preview.enabled);
+            Assert.True(Pose("EluPose").activeSelf && flower.playerIsOnThisFlower);
+            Assert.Equal((new Vector3(0, -2, 0), new Vector3(0, -2, 0)), (flower.transform.position, Elu.transform.position));
         }
         Assert.Equal(3, flower.leavesRemaining);
         Assert.Equal("2", Hud("movesTF"));
+        Drag(0, -120);
+        Thing("Spike", "Enemy", 0, -1.5f, 0.2f);
+        Engine.Step();
+        Assert.True(Pose("SadElu").activeSelf);
+        Assert.False(Preview.enabled);
         Assert.Empty(Engine.exceptions);
     }
 
@@ -237,12 +249,14 @@ public class LevelTests : GameTest
         Assert.Equal(0, Data.currentLifes);
         Launch(0, -240);
         RunUntil(() => Pose("SadElu").activeSelf, 1, "the enemy hit");
+        CollectableItemHandler.localBoltCoins = 225;
         Assert.Equal("0/2", Hud("objectiveTF"));
         RunUntil(() => Get<GameObject>(InGameUIHandler.instance, "loseScreen").activeSelf, 2, "the lose screen");
         Engine.Step();
 
         Assert.True(Elu.gameEnded);
         Assert.True(GlobalAppData.fallDownElu);
+        Assert.Equal(200, Data.totalBoltCoins);
         Assert.Equal(new Color(0.3f, 0.1f, 0.1f), Camera.main.backgroundColor);
         Assert.True(Camera.main.GetComponent<SmoothCamera>().losescreenFX.activeSelf);
         InGameUIHandler.instance.restart(true);
@@ -253,11 +267,23 @@ public class LevelTests : GameTest
         Assert.Empty(Engine.exceptions);
     }
 
-    [Fact] // Job 5: stars at 1, 2, 7 points: balloons give 4, the rainbow's 4 coins the third star; life back, chest on the map.
+    [Fact] // Job 5: stars at 1, 2, 7 points: balloons give 4, the rainbow's 4 coins the third star, and so do the bars; life back, chest on the map.
+    // A money balloon's 25 coins are kept with the win (the last try's 220 are not); the level's music plays at 0.8, the map's at 1.
     public void LastBalloon_RainbowToTheWinScreen()
     {
-        Play(1, () => { Place("DailyChest", 0, -0.5f); Find("GameManager").GetComponent<GameManager>().pointsRequired = new float[] { 1, 1, 5 }; },
-            () => Data.boxInLevel = 1);
+        GlobalSounds.musicSetting = 0;
+        Play(1, () =>
+        {
+            Place("DailyChest", 0, -0.5f);
+            Find("GameManager").GetComponent<GameManager>().pointsRequired = new float[] { 1, 1, 5 };
+            GameObject money = Scenes.Obj("Money", Find("Balloon0").transform);
+            money.AddComponent<Canvas>();
+            ChestHandler coins = money.AddComponent<ChestHandler>();
+            Set(coins, "justCoinSpawner", true);
+            Set(coins, "collectableItemPrefab", Scenes.ItemPrefab());
+            Set(coins, "boltCoinTarget", Find("PointsTarget").transform);
+            Set(coins, "hiddenUIObjects", new GameObject[0]);
+        }, () => { Data.boxInLevel = 1; CollectableItemHandler.localBoltCoins = 220; });
         Launch(0, -240);
         RunUntil(() => Hud("objectiveTF") == "2/2", 2, "both balloons");
         Assert.True(Elu.chestCollected);
@@ -270,19 +296,24 @@ public class LevelTests : GameTest
         Assert.True(Pose("WinnerElu").activeSelf);
         Assert.Equal(3, Data.currentLifes);
         Assert.True(Data.boxCollected);
+        Assert.Equal((225, "225"), (Data.totalBoltCoins, Hud("boltCoinsTF")));
+        Assert.Equal(0.8f, Music.volume);
         Engine.Run(2);
         Assert.Empty(GameObject.FindGameObjectsWithTag("Collectable"));
         Assert.All(PointsHandler.instance.starsInWinScreen, s => Assert.True(s.gameObject.activeSelf));
+        Assert.All(PointsHandler.instance.pointDisplays, p => Assert.Equal(1, p.fillAmount));
         InGameUIHandler.instance.restart(true);
         RunUntil(() => Application.loadedLevelName == "WorldMap", 1, "the map");
         Engine.Step();
         Assert.True(Get<GameObject>(LevelMenu.instance, "boxOpeningScreen").activeSelf);
+        Assert.False(Music.isPlaying);
+        Assert.Equal((225, 1f), (PlayFab.PlayFabServer.LoggedIn.Currencies["BC"], MenuHeaderHandler.instance.menuSound.volume));
         Assert.Empty(Engine.exceptions);
         Assert.Equal(3, Data.levelProgress[1]);
         Assert.StartsWith("3,0", PlayFab.PlayFabServer.LoggedIn.Data["levelProgress"].Value);
     }
 
-    [Fact] // Job 5: a replay lays no coins, and a poorer result keeps the stars saved before.
+    [Fact] // Job 5: a replay lays no coins, and a poorer result keeps the stars saved before; playing again brings the level's song back.
     public void Replay_KeepsTheBetterResult()
     {
         Play(1, () => Find("GameManager").GetComponent<GameManager>().pointsRequired = new float[] { 10, 10, 10 },
@@ -297,6 +328,10 @@ public class LevelTests : GameTest
 
         Assert.All(PointsHandler.instance.starsInWinScreen, s => Assert.False(s.gameObject.activeSelf));
         Assert.Equal(2, Data.levelProgress[1]);
+        InGameUIHandler.instance.restart(false);
+        Engine.Step();
+        Engine.Step();
+        Assert.True(Music.isPlaying && Music.clip.name == "song1");
         Assert.Empty(Engine.exceptions);
     }
 

@@ -15,12 +15,9 @@ public class SoundTests : Issue2Test
         GlobalSounds sounds = Make<GlobalSounds>("Sounds");
         AudioSource test = Source("TestSound", sounds.gameObject);
         Set(sounds, "testSoundSource", test);
-        AudioSource effect = Source("Effect"), song = Source("Song");
+        AudioSource effect = Source("Effect");
         effect.volume = 0.8f;
-        song.volume = 0.6f;
         Set(effect.gameObject.AddComponent<VolumeAdjuster>(), "source", effect);
-        VolumeAdjuster songAdjuster = song.gameObject.AddComponent<VolumeAdjuster>();
-        Fields(songAdjuster, "source", song, "isMusic", true);
         Engine.Step();
         Assert.Equal(new[] { 1f, 1f }, new[] { GlobalSounds.musicSetting, GlobalSounds.soundSetting });
         Assert.Equal(0.8f, effect.volume, 4);
@@ -44,11 +41,10 @@ public class SoundTests : Issue2Test
         Engine.Step();
         Assert.Equal(new[] { 0.5f, 0.25f }, new[] { GlobalSounds.musicSetting, GlobalSounds.soundSetting });
         Assert.Equal(0.2f, effect.volume, 4);
-        Assert.Equal(0.3f, song.volume, 4);
         Assert.Empty(Engine.exceptions);
     }
 
-    [Fact] // Job 10: startGameMusik plays levelSounds[scene index % count] once, with the wind, fading in to the music setting over fadeTime; fadeOut fades to 0.
+    [Fact] // Job 10: startGameMusik plays levelSounds[scene index % count] once, with the wind, fading in to the volume set from the loaded setting (0.8 × 0.5) at 1 per fadeTime; fadeOut fades to 0.
     public void GameMusicPicksSongBySceneAndFadesIn()
     {
         PlayerPrefs.SetFloat("musicSetting", 0.5f);
@@ -59,10 +55,11 @@ public class SoundTests : Issue2Test
         Engine.RegisterScene(7, "Level7", () =>
         {
             music = Source("Music");
+            music.volume = 0.8f;
             fade = music.gameObject.AddComponent<FadeInMusic>();
             Set(fade, "musicSource", music);
-            Vars(music);
             sounds = Make<GlobalSounds>("Sounds");
+            Vars(music);
             wind = Source("Wind", sounds.gameObject);
             Fields(sounds, "backgroundMusicSource", music, "backgroundFadeIn", fade, "windSound", wind, "levelSounds", songs);
         });
@@ -75,12 +72,12 @@ public class SoundTests : Issue2Test
         Engine.Run(0.5f);
         Assert.Equal(0.25f, music.volume, 3);
         Engine.Run(1);
-        Assert.Equal(0.5f, music.volume, 3);
+        Assert.Equal(0.4f, music.volume, 3);
         sounds.startGameMusik();
         Assert.Equal(1, music.playCount);
         fade.fadeOut();
         Engine.Run(0.5f);
-        Assert.Equal(0.25f, music.volume, 3);
+        Assert.Equal(0.15f, music.volume, 3);
         Engine.Run(0.5f);
         Assert.Equal(0f, music.volume, 3);
     }

@@ -109,7 +109,10 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
+        // Like Unity, a new line has two points.
+        Vector3[] points = { Vector3.zero, new Vector3(0, 0, 1) };
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
 
         public int positionCount
         {
