@@ -127,6 +127,9 @@ public class InGameUIHandler : MonoBehaviour
     public void setBoltCoinsDisplay(int coins, bool animate)
     {
         boltCoinsTF.text = coins.ToString();
+        // A money-balloon coin that reaches the HUD after the win screen opened is kept as well.
+        if (winScreen.activeSelf)
+            GlobalAppData.instance.setItems(coins - GlobalAppData.instance.totalBoltCoins, 0);
         if (animate)
         {
             boltCoinsAnimator.SetTrigger("countUp");

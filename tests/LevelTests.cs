@@ -279,7 +279,10 @@ public class LevelTests : GameTest
             money.AddComponent<Canvas>();
             ChestHandler coins = money.AddComponent<ChestHandler>();
             Set(coins, "justCoinSpawner", true);
-            Set(coins, "collectableItemPrefab", Scenes.ItemPrefab());
+            CollectableItemHandler slowCoin = Scenes.ItemPrefab();
+            Set(slowCoin, "startSpeedMin", 2f); // the last coins reach the HUD after the win screen opens
+            Set(slowCoin, "startSpeedMax", 2f);
+            Set(coins, "collectableItemPrefab", slowCoin);
             Set(coins, "boltCoinTarget", Find("PointsTarget").transform);
             Set(coins, "hiddenUIObjects", new GameObject[0]);
         }, () => { Data.boxInLevel = 1; CollectableItemHandler.localBoltCoins = 220; });
@@ -295,9 +298,11 @@ public class LevelTests : GameTest
         Assert.True(Pose("WinnerElu").activeSelf);
         Assert.Equal(3, Data.currentLifes);
         Assert.True(Data.boxCollected);
-        Assert.Equal((225, "225"), (Data.totalBoltCoins, Hud("boltCoinsTF")));
+        Assert.NotEqual("225", Hud("boltCoinsTF"));
         Assert.Equal(0.8f, Music.volume);
-        Engine.Run(2);
+        RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(CollectableItemHandler)).Length == 0, 4, "the late coins");
+        Engine.Run(1);
+        Assert.Equal((225, "225"), (Data.totalBoltCoins, Hud("boltCoinsTF")));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Collectable"));
         Assert.All(PointsHandler.instance.starsInWinScreen, s => Assert.True(s.gameObject.activeSelf));
         Assert.All(PointsHandler.instance.pointDisplays, p => Assert.Equal(1, p.fillAmount));
@@ -306,7 +311,7 @@ public class LevelTests : GameTest
         Engine.Step();
         Assert.True(Get<GameObject>(LevelMenu.instance, "boxOpeningScreen").activeSelf);
         Assert.False(Music.isPlaying);
-        Assert.Equal((225, 1f), (PlayFab.PlayFabServer.LoggedIn.Currencies["BC"], MenuHeaderHandler.instance.menuSound.volume));
+        Assert.Equal((225, "225", 1f), (PlayFab.PlayFabServer.LoggedIn.Currencies["BC"], Get<Text>(MenuHeaderHandler.instance, "boltCoinsTF").text, MenuHeaderHandler.instance.menuSound.volume));
         Assert.Empty(Engine.exceptions);
         Assert.Equal(3, Data.levelProgress[1]);
         Assert.StartsWith("3,0", PlayFab.PlayFabServer.LoggedIn.Data["levelProgress"].Value);
