@@ -77,6 +77,7 @@ public class BackgroundHandler : MonoBehaviour
             // turn back roughly every reset.
             movingDirections[a].x *= UnityEngine.Random.Range(-.99f, -.5f);
             movingDirections[a].y *= UnityEngine.Random.Range(-.99f, -.5f);
+            movingDirections[a] = movingDirections[a].normalized;
         }
     }
 }

@@ -151,7 +151,7 @@ public class BalloonFaceManager : MonoBehaviour
                 setFaceState(faceState.Sassy);
                 break;
             case 1:
-                if (missingFace == 11)
+                if (missingFace == (int)faceState.Laught)
                 {
                     // Rolls again until case 0 is picked.
                     laugh();

@@ -172,8 +172,8 @@ public class BrandscreenHandler : MonoBehaviour
     }
     public void HandleNameError()
     {
-        fullNameTF.color = Color.red;
         OpenEnterNamePopup();
+        fullNameTF.color = Color.red;
     }
     public void NewName()
     {

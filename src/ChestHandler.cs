@@ -127,8 +127,8 @@ public class ChestHandler : MonoBehaviour {
             coinBurstSound.Play();
         }
 
-        spawnCollectableItems(boltCoinsMin, boltCoinsMax);
-        spawnCollectableItems(dropsMin, dropsMax);
+        spawnCollectableItems(boltCoinsMin, boltCoinsMax, true);
+        spawnCollectableItems(dropsMin, dropsMax, false);
     }
 
     public void startSpawningItems(Transform newSpawn) {
@@ -141,14 +141,13 @@ public class ChestHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// This is called twice. The first call, while remainingBoltCoins is 0, makes coins and the
-    /// second makes drops, so the call order decides which is which.
+    /// This is called twice: the first call makes coins and the second makes drops.
     /// </summary>
-    void spawnCollectableItems(int min, int max) {
+    void spawnCollectableItems(int min, int max, bool coins) {
         // Random.Range on ints excludes the upper bound, hence max+1.
         int itemsSpawned =   Random.Range(min, max+1);
 
-        if (remainingBoltCoins <= 0) {
+        if (coins) {
             // Each coin stands for coinsAmountRatio. A roll of 27 with ratio 10 spawns 2 coins,
             // and setItems later records 20.
             remainingBoltCoins = itemsSpawned = itemsSpawned / GlobalVariables.instance.coinsAmountRatio;

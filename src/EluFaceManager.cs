@@ -44,13 +44,13 @@ public class EluFaceManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// This shows the face at once but leaves currentFaceState unchanged. That value can then
-    /// differ from the shown sprite, and a setFaceState call matching it is skipped.
+    /// This shows the face at once, so currentFaceState follows the shown sprite.
     /// </summary>
     public void setMainFaceState(faceState newFaceState) {
         if (newFaceState != currentMainFaceState) {
             EluFaceRenderer.sprite = EluFaces[(int)newFaceState];
             currentMainFaceState = newFaceState;
+            currentFaceState = newFaceState;
         }
     }
 
@@ -207,6 +207,7 @@ public class EluFaceManager : MonoBehaviour {
         OutOfHealthElu.SetActive(false);
         WaitForRBElu.SetActive(false);
         WinnerElu.SetActive(false);
+        SadElu.SetActive(false);
     }
 
     void backToFlyPose() {

@@ -150,7 +150,6 @@ public class FlowerHandler : MonoBehaviour
     private void moveToActivePosition()
     {
         transform.position = Vector2.MoveTowards(transform.position, activePos, GlobalVariables.instance.neutralFlowerMoveSpeed * Time.deltaTime);
-        PlayerController.instance.gameObject.transform.position = transform.position;
         if (Vector2.Distance(transform.position, activePos) < 0.1f)
         {
             moveToActive = false;
@@ -165,12 +164,16 @@ public class FlowerHandler : MonoBehaviour
     private void reduceLeaves()
     {
         // Leaves are switched off from the highest index down. The last use hides the whole root
-        // and parks the flower at passivePos.
+        // with its leaves, so Restart counts them all again, and parks the flower at passivePos.
         leavesRemaining--;
 
         if (leavesRemaining <= 0)
         {
             transform.position = passivePos;
+            foreach (GameObject leaf in leaves)
+            {
+                leaf.SetActive(false);
+            }
 
             root.gameObject.SetActive(false);
         }

@@ -119,8 +119,8 @@ public class GoalHandler : MonoBehaviour
         for (int i = 0; i < totalCoins; i++)
         {
             // When a step overruns the current segment, the leftover distance carries into the
-            // next one. After the last segment the index is clamped, so later coins continue along
-            // the final direction.
+            // next one. After the last segment the index is clamped, so later coins continue from
+            // the last coin along the final direction.
             remainingDistanceInSequence -= distanceBetweenCoins;
             if (remainingDistanceInSequence < 0)
             {
@@ -129,10 +129,13 @@ public class GoalHandler : MonoBehaviour
                 {
                     pathIndex--;
                 }
-                distFromWP = distanceBetweenCoins + remainingDistanceInSequence;
-                remainingDistanceInSequence += pathLengthParts[pathIndex];
-                currentSpawnPos = waypoints[pathIndex - 1].position;
-                currentSpawnPos -= ((waypoints[pathIndex].position - waypoints[pathIndex - 1].position).normalized * distFromWP);
+                else
+                {
+                    distFromWP = distanceBetweenCoins + remainingDistanceInSequence;
+                    remainingDistanceInSequence += pathLengthParts[pathIndex];
+                    currentSpawnPos = waypoints[pathIndex - 1].position;
+                    currentSpawnPos -= ((waypoints[pathIndex].position - waypoints[pathIndex - 1].position).normalized * distFromWP);
+                }
             }
             if (pathIndex == 0)
             {

@@ -108,12 +108,12 @@ public class HealthbarDisplayHandler : MonoBehaviour
         // button is already disabled when the player has too few coins.
         if (GlobalAppData.instance.BuyHealthbarUpgradeWithDrops(upgradeDropCost))
         {
+            newTurnBought = true;
             Refresh();         
             MenuHeaderHandler.instance.refreshDisplay();
             TutorialMenuHandler.instance.UpgradeTurnsClicked();
             GlobalSounds.instance.upgradeButtonSound();
             MenuHeaderHandler.instance.StopCoinVibration();
-            newTurnBought = true;
             UpgradeHealthbarPopup.SetActive(false);
             SpawnFlyingTurn();
         }
@@ -128,13 +128,13 @@ public class HealthbarDisplayHandler : MonoBehaviour
     {
         if (GlobalAppData.instance.BuyHealthbarUpgradeWitCoins(upgradeCoinCost))
         {
+            newTurnBought = true;
             Refresh(); 
             MenuHeaderHandler.instance.refreshDisplay();
             TutorialMenuHandler.instance.UpgradeTurnsClicked();
 
             GlobalSounds.instance.upgradeButtonSound();
             MenuHeaderHandler.instance.StopDropVibration();
-            newTurnBought = true;
             UpgradeHealthbarPopup.SetActive(false);
             SpawnFlyingTurn();
         }

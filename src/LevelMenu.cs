@@ -56,7 +56,7 @@ public class LevelMenu : MonoBehaviour {
 	[SerializeField] GameObject chestIconPrefab;
 	[SerializeField] GameObject debugMenu;
 
-	public static int deactivatedBlinkingAt = 0;
+	public static int deactivatedBlinkingAt = -1;
 
 	void Awake(){
 		if(instance == null) instance = this;
@@ -317,7 +317,7 @@ public class LevelMenu : MonoBehaviour {
 			}
 		}
 		doorJustOpened = false;
-		levelsUnlockedCount = i;
+		levelsUnlockedCount = i - 1;
 		Debug.Log ("levelsUnlockedCount: " + levelsUnlockedCount);
 	}
 
@@ -346,7 +346,7 @@ public class LevelMenu : MonoBehaviour {
 		holyDoorImg.sprite = holyDoorClosedSprite;
 		unlockLevelPackPopup.SetActive (false);
 		MenuHeaderHandler.instance.togglePopupOpen (false);
-		deactivatedBlinkingAt = 0;
+		deactivatedBlinkingAt = -1;
 		Refresh ();
 	}
 

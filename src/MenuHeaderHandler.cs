@@ -203,7 +203,7 @@ public class MenuHeaderHandler : MonoBehaviour
             refillCoinCostTF.color = enableRefillCoinButton ? GlobalVariables.instance.clickableTextColor : GlobalVariables.instance.notClickableTextColor;
 
             //only start up on first menu when on baseground.
-            if (GlobalAppData.instance.currentLifes > 1 && PlayerPrefs.GetInt("eluOnBaseGround") == 2)//eluOnBaseGround == 2 startlevelgame
+            if (GlobalAppData.instance.currentLifes > 0 && PlayerPrefs.GetInt("eluOnBaseGround") == 2)//eluOnBaseGround == 2 startlevelgame
             {
                 Debug.Log("eluOnBaseGround == 2");
                 boltButtonDisplay.SetActive(true);
@@ -484,6 +484,7 @@ public class MenuHeaderHandler : MonoBehaviour
         {
             Debug.Log("no lifes");
             updateRemainingTimer();
+            lifesEmptyPopup.GetComponent<Image>().enabled = true;
             lifesEmptyPopup.SetActive(true);
             PlayerPrefs.SetInt("eluOnBaseGround", 2);
             eluOnBaseGround();

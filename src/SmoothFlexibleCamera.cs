@@ -118,6 +118,7 @@ public class SmoothFlexibleCamera : SmoothCamera
             {
                 SR.sprite = originalSprite;
                 letEluFly = false;
+                shrinked = false;
                 baseGroundElu.SetActive(false);
                 Vector3 tmpPos = target.transform.position;
                 tmpPos.z += 1;

@@ -21,9 +21,11 @@ public class WallBehavior : MonoBehaviour
 
     void Start()
     {
-        // startSprite is cached only when an animator is assigned.
+        // Without an animator the sprite that deactivate restores is the wall's own.
         if(wallAnimator)
             startSprite = wallAnimator.gameObject.GetComponent<SpriteRenderer>().sprite;
+        else
+            startSprite = GetComponentInChildren<SpriteRenderer>().sprite;
     }
 
     private void OnTriggerEnter2D(Collider2D other)

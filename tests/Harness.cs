@@ -23,7 +23,7 @@ public abstract class GameTest
         GlobalAppData.m_StoreController = null;
         GlobalSounds.musicSetting = GlobalSounds.soundSetting = 1;
         SelfCloseablePopup.isOpen = SmoothFlexibleCamera.letEluFly = false;
-        LevelMenu.deactivatedBlinkingAt = 0;
+        LevelMenu.deactivatedBlinkingAt = -1;
         LevelButtonHandler.currentActiveLevelButton = null;
         CollectableItemHandler.localBoltCoins = CollectableItemHandler.localKeyCoins = CollectableItemHandler.localDrops = 0;
         SetStatic(typeof(ChestHandler), "collectAblesRemaining", 0);

@@ -264,16 +264,18 @@ public class LevelPartsTests : Issue2Test
         Is("1 off");
     }
 
-    [Fact] // Job 9: a bounced wall plays Bounce, hides after its delay, and gets its start sprite and collider back.
+    [Fact] // Job 9: a bounced wall plays Bounce, hides after its delay, and gets its start sprite and collider back; one with no animator keeps its sprite.
     public void WallBouncesThenHidesRestored()
     {
-        WallBehavior wall = Make<WallBehavior>("Wall");
-        SpriteRenderer sprite = wall.gameObject.AddComponent<SpriteRenderer>();
-        Sprite whole = sprite.sprite = new Sprite();
+        WallBehavior wall = Make<WallBehavior>("Wall"), plain = Make<WallBehavior>("PlainWall");
+        SpriteRenderer sprite = wall.gameObject.AddComponent<SpriteRenderer>(), plainSprite = plain.gameObject.AddComponent<SpriteRenderer>();
+        Sprite whole = sprite.sprite = new Sprite(), own = plainSprite.sprite = new Sprite();
         BoxCollider2D box = wall.gameObject.AddComponent<BoxCollider2D>();
+        plain.gameObject.AddComponent<BoxCollider2D>();
         Animator animator = wall.gameObject.AddComponent<Animator>();
         Fields(wall, "wallAnimator", animator, "deactivateAfterSeconds", 0.5f);
         Engine.Step();
+        plain.deactivateWithDelay();
         sprite.sprite = new Sprite();
         box.enabled = false;
         wall.deactivateWithDelay();
@@ -284,6 +286,8 @@ public class LevelPartsTests : Issue2Test
         Assert.False(wall.gameObject.activeSelf);
         Assert.Same(whole, sprite.sprite);
         Assert.True(box.enabled);
+        Engine.Run(0.5f);
+        Assert.Equal((false, own), (plain.gameObject.activeSelf, plainSprite.sprite));
     }
 
     [Fact] // Job 9: an unstable station turns its collider off; selfDestruct restores collider and pot, and hides the station.

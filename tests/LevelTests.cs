@@ -317,6 +317,18 @@ public class LevelTests : GameTest
         Assert.StartsWith("3,0", PlayFab.PlayFabServer.LoggedIn.Data["levelProgress"].Value);
     }
 
+    [Fact] // Rule (job 5): a rainbow with one waypoint lays all its coins up to it, the last one on it.
+    public void OneWaypointRainbowLaysItsCoinsUpToIt()
+    {
+        Vector3 end = Vector3.zero;
+        Play(1, () => Set(Find("Goal").GetComponent<GoalHandler>(), "waypoints", new[] { Scenes.Obj("Top", null, 0, (end = Find("Goal").transform.position + Vector3.up * 3.1f).y).transform }));
+        Launch(0, -240);
+        RunUntil(() => Hud("objectiveTF") == "2/2", 2, "both balloons");
+        RunUntil(() => GameObject.FindGameObjectsWithTag("Collectable").Length == 4, 1, "the coins on the path");
+        Assert.InRange(GameObject.FindGameObjectsWithTag("Collectable").Max(c => c.transform.position.y), end.y - 0.01f, end.y + 0.01f);
+        Assert.Empty(Engine.exceptions);
+    }
+
     [Fact] // Job 5: a replay lays no coins, and a poorer result keeps the stars saved before; playing again brings the level's song back.
     public void Replay_KeepsTheBetterResult()
     {

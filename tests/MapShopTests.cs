@@ -104,6 +104,24 @@ public class MapShopTests : GameTest
         Assert.Empty(Engine.exceptions);
     }
 
+    [Fact] // Rule (job 8): a coin roll under the coin ratio (5) brings no coin, yet the box's drops are credited and it closes.
+    public void ChestWithTooFewCoinsForOneStillGivesItsDrops()
+    {
+        PlayFabServer.TitleData["chestBoltCoinsMin"] = PlayFabServer.TitleData["chestBoltCoinsMax"] = "3";
+        PlayFabServer.Account a = Map();
+        Data.boxCollected = true;
+        Application.LoadLevel("WorldMap");
+        Engine.Step();
+        Engine.Step();
+        ChestHandler opener = Find<ChestHandler>();
+        int coins0 = Data.totalBoltCoins, drops0 = Data.totalDrops;
+        opener.OpenBox();
+        RunUntil(() => !opener.gameObject.activeSelf, 15, "the box to close");
+        Assert.Equal(coins0, Data.totalBoltCoins);
+        Assert.InRange(Data.totalDrops - drops0, 2, 4);
+        Assert.Equal(Data.totalDrops, a.Currencies["DC"]);
+    }
+
     [Fact] // Rule (job 8): while the respawn time (3 min) runs no box is placed and the wait shows; after it a new box comes.
     public void NoNewChestUntilTheRespawnTimeHasPassed()
     {
